@@ -13,7 +13,6 @@ using Branetec.Modeling.AuditsCLI.QA;
 using Branetec.Modeling.AuditsCLI.QA.AuditView;
 using Branetec.Modeling.AuditsCLI.QA.Core;
 using Branetec.Modeling.AuditsCLI.QA.Core.Registry;
-using Branetec.Modeling.AuditsCLI.QA.JobControl;
 using Branetec.Modeling.AuditsCLI.Resources;
 
 using Branetec.Modeling.AuditsCLI.ProjectQA;

@@ -550,4 +550,77 @@ namespace Branetec.Modeling.AuditsCLI.ProjectQA
         {
         }
     }
+
+    /// <summary>
+    /// One build configuration of a loaded project: the final value of each of the project's
+    /// evaluated properties, by name.
+    /// </summary>
+    class OTABuildConfiguration : IOTABuildConfiguration
+    {
+        private string name;
+        private Dictionary<string, string> values = new Dictionary<string, string>();
+
+        public OTABuildConfiguration(string name)
+        {
+            this.name = name;
+        }
+
+        public void Define(Microsoft.Build.BuildEngine.BuildPropertyGroup properties)
+        {
+            foreach (Microsoft.Build.BuildEngine.BuildProperty property in properties)
+            {
+                values[property.Name] = property.FinalValue;
+            }
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        public string GetValue(string name)
+        {
+            string value;
+            return values.TryGetValue(name, out value) ? value : null;
+        }
+    }
+
+    class FakeIOTAProject : IOTAProject
+    {
+        private PlatformProjectQA project;
+
+        public FakeIOTAProject(PlatformProjectQA project)
+        {
+            this.project = project;
+        }
+    }
+
+    class OTAProjectGroup : IOTAProjectGroup
+    {
+    }
+
+    class FakeModuleServices : IOTAModuleServices
+    {
+    }
+
+    class FakeTimerServices : IOTATimerServices
+    {
+    }
+
+    /// <summary>
+    /// Gives the model the text of the project's files; a file the host does not know yet, such
+    /// as an include file, is registered first.
+    /// </summary>
+    class FakeVirtualFileService : IOTAVirtualFileService
+    {
+        public string GetFileText(string fileName)
+        {
+            PlatformFile file = QAProjectHost.GetFile(fileName);
+            if (file == null)
+            {
+                file = QAProjectHost.AddIncludeFile(fileName);
+            }
+            return file.Text;
+        }
+    }
 }

@@ -15,7 +15,6 @@ using Borland.Together.OpenAPI3.IDECore.Project;
 using Borland.Together.OpenAPI3.IDECore;
 using Borland.SCI;
 
-using Borland.Statik.Util.ICompiler;
 using VFS;
 
 using Borland.Studio.ToolsAPI;

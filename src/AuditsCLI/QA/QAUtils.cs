@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Borland.Together.Resources;
 
 using Borland.Together.OpenAPI3.Config;
 using Borland.Together.OpenAPI3.Model;

@@ -1,7 +1,6 @@
 using System;
 
 
-using Borland.Together.Resources;
 using Borland.Together.InternalAPI.Diagnostics;
 
 using com.borland.sapient.util;

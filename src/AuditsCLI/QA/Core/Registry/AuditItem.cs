@@ -1,5 +1,4 @@
 using System;
-using Borland.Together.Resources;
 using Borland.Together.InternalAPI;
 
 using com.borland.sapient.core;

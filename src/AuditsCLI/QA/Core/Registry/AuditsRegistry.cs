@@ -1,8 +1,6 @@
 using System;
 
-using Borland.Together.Resources;
 using com.borland.sapient.core;
-using com.borland.sapient.core.compiler;
 using com.borland.sapient.core.misc;
 using com.borland.sapient.util;
 using Sapient = com.borland.sapient;

@@ -1,20 +1,13 @@
 using System;
 
-using Borland.Together.Resources;
 using Borland.Together.InternalAPI;
 using Borland.Together.OpenAPI3;
 using Borland.Together.OpenAPI3.Model;
 using Borland.Together.OpenAPI3.Model.Elements;
-using Borland.Together.OpenAPI3.Model.Projects;
 using Borland.Together.OpenAPI3.Model.Utils;
 using Borland.Together.OpenAPI3.Config;
 using Borland.Together.OpenAPI3.IDECore;
-using Borland.Together.OpenAPI3.IDECore.Document;
-using Borland.Together.OpenAPI3.IDECore.Document.Util;
 using Borland.Together.OpenAPI3.IDECore.Project;
-using Borland.Together.OpenAPI3.CaliberManager.MainCaliber;
-using Borland.Together.OpenAPI3.Struct.Projects;
-using Borland.Together.Plugin;
 
 using com.borland.sapient.util;
 using com.borland.sapient.core;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Borland.Together.Resources;
 
 using Borland.Together.OpenAPI3.Config;
 using Borland.Together.OpenAPI3.Model;
