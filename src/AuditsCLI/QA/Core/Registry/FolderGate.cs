@@ -48,7 +48,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
             String myLanguage = LocaleUtil.MyLanguage;
             String relativePath = @"..\ObjRepos\" + myLanguage + @"\QA";
             System.IO.DirectoryInfo qaAppsDir = new System.IO.DirectoryInfo(Path.Combine(
-                new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)).LocalPath, relativePath));
+                Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath), relativePath));
 
             return trimLastSlash(qaAppsDir.FullName);
         }
@@ -59,7 +59,8 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
             s = s.Trim().Replace("/", @"\");
             s = s.Replace(@"\\", @"\");
             if (s.EndsWith(@"\")) s = s.Substring(0, s.Length - 1);
-            if (s.StartsWith(@"\")) s = s.Substring(1, s.Length - 1);
+            // An absolute path keeps its root where the separator is a slash.
+            if (s.StartsWith(@"\") && Path.DirectorySeparatorChar == '\\') s = s.Substring(1, s.Length - 1);
             return s;
         }
 
@@ -123,7 +124,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
             if (bds == null)
             {
                 // RAD Studio 2007/2009 conventions for the interconnection between the IDE and the commandline tools
-                DirectoryInfo toolsFolder = new DirectoryInfo(new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)).LocalPath);
+                DirectoryInfo toolsFolder = new DirectoryInfo(Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath));
                 System.IO.DirectoryInfo bdsParent = toolsFolder.Parent;
                 bds = bdsParent.FullName;
                 System.Environment.SetEnvironmentVariable(EnvironmentVariables.BDS, bds);
