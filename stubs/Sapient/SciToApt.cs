@@ -1,6 +1,7 @@
 // Stand-in for the analyzer engine's model converter (com.borland.sapient.converter.sci): turns the
 // code model into the declarations the analyzers walk.
 using System;
+using System.Collections.Generic;
 using Borland.SCI;
 using com.borland.sapient.apt;
 
@@ -11,32 +12,90 @@ namespace com.borland.sapient.converter.sci
         public const int DontHoldDeep = 0;
     }
 
+    /// <summary>The engine's language codes for the model's language names.</summary>
     public static class LanguageConverter
     {
+        public const int Unknown = 0;
+        public const int Delphi = 1;
+        public const int CSharp = 2;
+        public const int Cpp = 3;
+        public const int Java = 4;
+
+        /// <summary>The code of a language name ("delphi", "csharp", "cpp", "java"; any case), or
+        /// Unknown.</summary>
         public static int getAptLanguage(string language)
         {
-            throw new NotImplementedException();
+            switch (language == null ? string.Empty : language.ToLowerInvariant())
+            {
+                case "delphi": return Delphi;
+                case "csharp": return CSharp;
+                case "cpp": return Cpp;
+                case "java": return Java;
+                default: return Unknown;
+            }
         }
     }
 
+    /// <summary>Converts one project of the model. Each element gets one declaration, made on the
+    /// first request and given again on later ones.</summary>
     public class SciToApt
     {
+        private SciProject project;
+        private readonly Dictionary<SciElement, AptDeclaration> converted = new Dictionary<SciElement, AptDeclaration>();
+
         public SciToApt(SciModel model, SciProject project, bool translateStdFunction, int holdMode)
         {
+            this.project = project;
         }
 
+        /// <summary>A model holding the declaration of each unit of the project.</summary>
         public AptModel convertModel()
         {
-            throw new NotImplementedException();
+            AptModel model = new AptModel();
+            foreach (SciNamespace unit in project.RootNamespace.Namespaces)
+            {
+                if (!unit.Deleted)
+                    model.Declarations.Add(convertDeclaration(unit));
+            }
+            return model;
         }
 
+        /// <summary>The declaration of a namespace (below it: its namespaces, then its classes), a
+        /// class (its methods) or a method.</summary>
         public AptDeclaration convertDeclaration(SciElement element)
         {
-            throw new NotImplementedException();
+            if (element == null)
+                throw new ArgumentNullException("element");
+            AptDeclaration declaration;
+            if (converted.TryGetValue(element, out declaration))
+                return declaration;
+            declaration = new AptDeclaration(element.Name, element.QualifiedName, element, element.ContainingFile != null);
+            converted.Add(element, declaration);
+            SciNamespace ns = element as SciNamespace;
+            SciClass sciClass = element as SciClass;
+            if (ns != null)
+            {
+                foreach (SciNamespace sub in ns.Namespaces)
+                {
+                    if (!sub.Deleted)
+                        declaration.Declarations.Add(convertDeclaration(sub));
+                }
+                foreach (SciClass c in ns.Classes)
+                    declaration.Declarations.Add(convertDeclaration(c));
+            }
+            else if (sciClass != null)
+            {
+                foreach (SciMember member in sciClass.Members)
+                    declaration.Declarations.Add(convertDeclaration(member));
+            }
+            return declaration;
         }
 
+        /// <summary>Lets go of the project and of the declarations made.</summary>
         public void cleanup()
         {
+            converted.Clear();
+            project = null;
         }
     }
 }

@@ -1,41 +1,21 @@
 // Stand-in for the IDE's code model implementation (Borland.SCI.Impl, Borland.SCI.Impl.Delphi,
-// Borland.Studio.Delphi): builds the model of a project's units.
+// Borland.Studio.Delphi): keeps the model's projects and builds each project's units.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Borland.SCI;
+using Borland.Studio.Delphi;
 using Borland.Studio.ToolsAPI;
-
-namespace Borland.SCI
-{
-    public class SciProject
-    {
-        public SciProject(VFS.PlatformProject platformProject)
-        {
-            PlatformProject = platformProject;
-            RootNamespace = new SciNamespace();
-        }
-
-        public VFS.PlatformProject PlatformProject { get; private set; }
-        public string Name { get { return PlatformProject.Name; } }
-        public string Language { get { return PlatformProject.Language; } }
-        public SciNamespace RootNamespace { get; private set; }
-
-        public SciClass FindClass(string qualifiedName, bool deep)
-        {
-            throw new NotImplementedException();
-        }
-
-        public object GetLanguageHelper()
-        {
-            throw new NotImplementedException();
-        }
-    }
-}
 
 namespace Borland.SCI.Impl
 {
     public class SciModelImpl : SciModel
     {
+        private static readonly Dictionary<string, object> languageHelpers =
+            new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        private readonly List<SciProject> projects = new List<SciProject>();
+
         public static SciModelImpl Instance { get; private set; }
 
         public static void Init()
@@ -44,19 +24,51 @@ namespace Borland.SCI.Impl
             SciModelAccess.Model = Instance;
         }
 
+        internal static void RegisterLanguageHelper(string language, object helper)
+        {
+            languageHelpers[language] = helper;
+        }
+
+        internal static object GetLanguageHelper(string language)
+        {
+            object helper;
+            return language != null && languageHelpers.TryGetValue(language, out helper) ? helper : null;
+        }
+
+        /// <summary>Builds the project's model: one namespace per source file, read through the
+        /// IDE's file service and made active by the project's parse manager.</summary>
         public SciProject AddProject(VFS.PlatformProject platformProject)
         {
-            throw new NotImplementedException();
+            SciProject project = new SciProject(platformProject);
+            DelphiProjectSymbolManager manager =
+                platformProject.GetService(typeof(IProjectParseManager)) as DelphiProjectSymbolManager;
+            if (manager != null)
+            {
+                string projectFolder = Path.GetDirectoryName(Path.GetFullPath(platformProject.FullName));
+                SourceFiles files = new SourceFiles(Intialize.FileService);
+                HashSet<string> done = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                foreach (VFS.PlatformFile platformFile in platformProject.Files)
+                {
+                    string path = platformFile.FullName;
+                    if (!platformFile.IsSource || !File.Exists(path) || !done.Add(path))
+                        continue;
+                    SciFile file;
+                    List<SourceLine> lines = manager.ReadActiveSource(path, projectFolder, files, out file);
+                    project.RootNamespace.namespaces.Add(UnitScanner.Scan(project, file, lines));
+                }
+            }
+            projects.Add(project);
+            return project;
         }
 
         public void RemoveProject(VFS.PlatformProject platformProject)
         {
-            throw new NotImplementedException();
+            projects.RemoveAll(p => p.PlatformProject == platformProject);
         }
 
         public override IEnumerable<SciProject> Projects()
         {
-            throw new NotImplementedException();
+            return projects.ToArray();
         }
 
         public override void FireChangeEvent()
@@ -69,8 +81,10 @@ namespace Borland.SCI.Impl.Delphi
 {
     public static class Delphi
     {
+        /// <summary>Registers the Delphi language helper.</summary>
         public static void Init()
         {
+            SciModelImpl.RegisterLanguageHelper("delphi", new SciDelphiHelper());
         }
     }
 }
@@ -79,19 +93,13 @@ namespace Borland.Studio.Delphi
 {
     public static class Intialize
     {
+        /// <summary>The IDE's file service, through which the model reads source files.</summary>
+        internal static IOTAVirtualFileService FileService { get; private set; }
+
+        /// <summary>Takes the services that the IDE has registered.</summary>
         public static void IDERegister()
         {
-        }
-    }
-
-    public interface IProjectParseManager { }
-
-    public class CompilerFactory { }
-
-    public class DelphiProjectSymbolManager : IProjectParseManager
-    {
-        public DelphiProjectSymbolManager(IOTAProject project, CompilerFactory factory)
-        {
+            FileService = BorlandIDE.GetService(typeof(IOTAVirtualFileService)) as IOTAVirtualFileService;
         }
     }
 }

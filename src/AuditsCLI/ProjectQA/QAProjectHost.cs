@@ -82,7 +82,7 @@ namespace Branetec.Modeling.AuditsCLI.ProjectQA
                 // the project's own default applies.
                 if (buildConfiguration != null && buildConfiguration != string.Empty)
                 {
-                    prj.SetProperty("Config", buildConfiguration);
+                    prj.GlobalProperties.SetProperty("Config", buildConfiguration);
                 }
 
                 // Reads "Config" after any override so the evaluated properties reflect the chosen
