@@ -57,9 +57,11 @@ namespace AuditsCLI.Tests
                 Assert.Empty(AuditIds(p, "--id=LL:max=120"));
                 Assert.Equal(new[] { "LL:9", "LL:12", "LL:21", "LL:8" }, AuditIds(p, "--id=LL:max=20"));
 
-                Run bad = Cli.Exec("--audits", "--id=L1,TN", p.Dproj);
+                Run bad = Cli.Exec("--audits", "--id=L1,TN:prefix", p.Dproj);
                 Assert.Equal(0, bad.ExitCode);
                 Assert.Contains("Bad parameter: L1", bad.Err);
+                Assert.Contains("Bad parameter: prefix", bad.Err);
+                Assert.Single(XDocument.Load(p.File("P.audits.xml")).Root.Elements("audit"));
             }
         }
 

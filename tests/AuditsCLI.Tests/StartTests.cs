@@ -46,7 +46,10 @@ namespace AuditsCLI.Tests
         [Fact]
         public void MissingCompilerLibraryIsReportedWithTheProgramName()
         {
-            string bin = Path.Combine(Path.GetTempPath(), "auditscli-nodll-" + System.Guid.NewGuid().ToString("N"), "bin");
+            // One folder for every run: the program records its language per executable path.
+            string bin = Path.Combine(Path.GetTempPath(), "auditscli-nodll", "bin");
+            if (Directory.Exists(bin))
+                Directory.Delete(bin, true);
             Directory.CreateDirectory(bin);
             try
             {
