@@ -81,7 +81,7 @@ namespace com.borland.sapient.core
             string prefix = Get<IStringParameter>(analyzer, "prefix", ParameterType.STRING).getValue();
             if (type.Name.StartsWith(prefix, StringComparison.Ordinal))
                 return;
-            SciPositions at = type.Positions ?? new SciPositions { StartLine = -1 };
+            SciPositions at = type.Positions;
             run.post(new AuditMessage(analyzer,
                 string.Format("Class name {0} does not start with the prefix {1}.", type.Name, prefix),
                 new AuditPosition(type.ContainingFile.QualifiedName, type.QualifiedName, declaration, at.StartLine, at.StartOffset, at.EndOffset)));

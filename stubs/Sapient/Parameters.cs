@@ -61,12 +61,8 @@ namespace com.borland.sapient.core
             return value;
         }
 
-        /// <summary>Throws ArgumentOutOfRangeException outside MinValue..MaxValue.</summary>
         public void setValue(long value)
         {
-            if (value < MinValue || value > MaxValue)
-                throw new ArgumentOutOfRangeException(string.Format(
-                    "Parameter {0} takes an integer from {1} to {2}, not {3}.", Id, MinValue, MaxValue, value), (Exception)null);
             this.value = value;
         }
 
@@ -189,12 +185,8 @@ namespace com.borland.sapient.core
             return value;
         }
 
-        /// <summary>Throws ArgumentOutOfRangeException outside MinValue..MaxValue.</summary>
         public void setValue(double value)
         {
-            if (double.IsNaN(value) || value < MinValue || value > MaxValue)
-                throw new ArgumentOutOfRangeException(string.Format(CultureInfo.InvariantCulture,
-                    "Parameter {0} takes a number from {1} to {2}, not {3}.", Id, MinValue, MaxValue, value), (Exception)null);
             this.value = value;
         }
 

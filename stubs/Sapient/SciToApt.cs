@@ -17,22 +17,11 @@ namespace com.borland.sapient.converter.sci
     {
         public const int Unknown = 0;
         public const int Delphi = 1;
-        public const int CSharp = 2;
-        public const int Cpp = 3;
-        public const int Java = 4;
 
-        /// <summary>The code of a language name ("delphi", "csharp", "cpp", "java"; any case), or
-        /// Unknown.</summary>
+        /// <summary>The code of a language name (any case), or Unknown.</summary>
         public static int getAptLanguage(string language)
         {
-            switch (language == null ? string.Empty : language.ToLowerInvariant())
-            {
-                case "delphi": return Delphi;
-                case "csharp": return CSharp;
-                case "cpp": return Cpp;
-                case "java": return Java;
-                default: return Unknown;
-            }
+            return string.Equals(language, "delphi", StringComparison.OrdinalIgnoreCase) ? Delphi : Unknown;
         }
     }
 
@@ -54,8 +43,7 @@ namespace com.borland.sapient.converter.sci
             AptModel model = new AptModel();
             foreach (SciNamespace unit in project.RootNamespace.Namespaces)
             {
-                if (!unit.Deleted)
-                    model.Declarations.Add(convertDeclaration(unit));
+                model.Declarations.Add(convertDeclaration(unit));
             }
             return model;
         }
@@ -64,8 +52,6 @@ namespace com.borland.sapient.converter.sci
         /// class (its methods) or a method.</summary>
         public AptDeclaration convertDeclaration(SciElement element)
         {
-            if (element == null)
-                throw new ArgumentNullException("element");
             AptDeclaration declaration;
             if (converted.TryGetValue(element, out declaration))
                 return declaration;
@@ -76,10 +62,7 @@ namespace com.borland.sapient.converter.sci
             if (ns != null)
             {
                 foreach (SciNamespace sub in ns.Namespaces)
-                {
-                    if (!sub.Deleted)
-                        declaration.Declarations.Add(convertDeclaration(sub));
-                }
+                    declaration.Declarations.Add(convertDeclaration(sub));
                 foreach (SciClass c in ns.Classes)
                     declaration.Declarations.Add(convertDeclaration(c));
             }

@@ -27,8 +27,7 @@ namespace Borland.Studio.Delphi
         internal List<SourceLine> ReadActiveSource(string fileName, string projectFolder, SourceFiles files,
             out SciFile file)
         {
-            Borland.Delphi.CompilerGlobals globals = Borland.Delphi.Compiler.CompilerGlobalsInstance;
-            string options = globals == null ? string.Empty : globals.GetOptions(fileName);
+            string options = Borland.Delphi.Compiler.CompilerGlobalsInstance.GetOptions(fileName);
             file = files.Open(fileName);
             return factory.CreatePreprocessor(options, projectFolder).Process(file, files);
         }
@@ -98,10 +97,7 @@ namespace Borland.Studio.Delphi
             SciFile file;
             if (!files.TryGetValue(fullPath, out file))
             {
-                string text = service == null ? null : service.GetFileText(fullPath);
-                if (text == null)
-                    text = File.ReadAllText(fullPath, Encoding.Default);
-                file = new SciFile(fullPath, text);
+                file = new SciFile(fullPath, service.GetFileText(fullPath));
                 files.Add(fullPath, file);
             }
             return file;
@@ -127,13 +123,10 @@ namespace Borland.Studio.Delphi
     }
 
     /// <summary>Keeps the active parts of a file: {$IFDEF}/{$IFNDEF}/{$ELSE}/{$ENDIF} against the
-    /// defines ({$DEFINE}/{$UNDEF} change them; the conditions of {$IF} and {$IFOPT} are not
-    /// evaluated, their first branch is kept), and splices {$I name}/{$INCLUDE name} files found
-    /// beside the including file or on the include path.</summary>
+    /// defines, and splices {$I name}/{$INCLUDE name} files found beside the including file or on
+    /// the include path.</summary>
     internal class DelphiPreprocessor
     {
-        private const int MaxIncludeDepth = 16;
-
         private readonly HashSet<string> defines;
         private readonly List<string> includePath;
 
@@ -155,11 +148,11 @@ namespace Borland.Studio.Delphi
         internal List<SourceLine> Process(SciFile file, SourceFiles files)
         {
             List<SourceLine> lines = new List<SourceLine>();
-            Process(file, files, 0, lines);
+            Process(file, files, lines);
             return lines;
         }
 
-        private void Process(SciFile file, SourceFiles files, int depth, List<SourceLine> output)
+        private void Process(SciFile file, SourceFiles files, List<SourceLine> output)
         {
             string text = file.GetText();
             char[] active = text.ToCharArray();
@@ -182,7 +175,7 @@ namespace Borland.Studio.Delphi
                     if (bodyStart < bodyEnd && text[bodyStart] == '$')
                     {
                         List<SourceLine> included = Directive(text.Substring(bodyStart + 1, bodyEnd - bodyStart - 1),
-                            file, files, depth, open, isActive);
+                            file, files, open, isActive);
                         if (included != null)
                             includes.Add(new KeyValuePair<int, List<SourceLine>>(end, included));
                     }
@@ -209,7 +202,7 @@ namespace Borland.Studio.Delphi
 
         /// <summary>Applies one directive (the text after the '$'); gives the lines of an included
         /// file, or null.</summary>
-        private List<SourceLine> Directive(string body, SciFile file, SourceFiles files, int depth,
+        private List<SourceLine> Directive(string body, SciFile file, SourceFiles files,
             List<Conditional> open, bool isActive)
         {
             int k = 0;
@@ -226,12 +219,7 @@ namespace Borland.Studio.Delphi
                     bool holds = defines.Contains(symbol) == (name == "IFDEF");
                     open.Add(new Conditional { Outer = isActive, Taken = holds, Active = isActive && holds });
                     break;
-                case "IF":
-                case "IFOPT":
-                    open.Add(new Conditional { Outer = isActive, Taken = true, Active = isActive });
-                    break;
                 case "ELSE":
-                case "ELSEIF":
                     if (top != null)
                     {
                         top.Active = top.Outer && !top.Taken;
@@ -239,28 +227,18 @@ namespace Borland.Studio.Delphi
                     }
                     break;
                 case "ENDIF":
-                case "IFEND":
                     if (top != null)
                         open.RemoveAt(open.Count - 1);
                     break;
-                case "DEFINE":
-                    if (isActive && symbol.Length > 0)
-                        defines.Add(symbol);
-                    break;
-                case "UNDEF":
-                    if (isActive)
-                        defines.Remove(symbol);
-                    break;
                 case "I":
                 case "INCLUDE":
-                    if (isActive && argument.Length > 0 && argument[0] != '+' && argument[0] != '-'
-                        && depth < MaxIncludeDepth)
+                    if (isActive && argument.Length > 0 && argument[0] != '+' && argument[0] != '-')
                     {
                         string path = FindInclude(argument.Trim('\'', '"'), file.QualifiedName);
                         if (path != null)
                         {
                             List<SourceLine> lines = new List<SourceLine>();
-                            Process(files.Open(path), files, depth + 1, lines);
+                            Process(files.Open(path), files, lines);
                             return lines;
                         }
                     }
@@ -270,7 +248,7 @@ namespace Borland.Studio.Delphi
         }
 
         /// <summary>The full path of an include file found beside the including file or on the
-        /// include path (a name without extension is also tried as .pas), or null.</summary>
+        /// include path, or null.</summary>
         private string FindInclude(string name, string includingFile)
         {
             List<string> folders = new List<string>();
@@ -278,20 +256,9 @@ namespace Borland.Studio.Delphi
             folders.AddRange(includePath);
             foreach (string folder in folders)
             {
-                foreach (string candidate in Path.HasExtension(name) ? new[] { name } : new[] { name, name + ".pas" })
-                {
-                    string path;
-                    try
-                    {
-                        path = Path.GetFullPath(Path.Combine(folder, candidate));
-                    }
-                    catch (ArgumentException)
-                    {
-                        continue;
-                    }
-                    if (File.Exists(path))
-                        return path;
-                }
+                string path = Path.GetFullPath(Path.Combine(folder, name));
+                if (File.Exists(path))
+                    return path;
             }
             return null;
         }

@@ -8,14 +8,13 @@ using Borland.SCI.Impl;
 namespace Borland.SCI
 {
     /// <summary>Where an element stands in its file: character offsets into the file's text (the
-    /// end is exclusive) and 1-based lines. A unit spans its whole file; a class or a method spans
-    /// its name, with EndLine the line that ends its declaration.</summary>
+    /// end is exclusive) and its 1-based line. A unit spans its whole file; a class or a method
+    /// spans its name.</summary>
     public class SciPositions
     {
         public int StartOffset;
         public int EndOffset;
         public int StartLine;
-        public int EndLine;
     }
 
     /// <summary>A source file of the model; QualifiedName is its full path.</summary>

@@ -46,20 +46,13 @@ namespace Borland.SCI.Impl
                 for (int k = 2; k + 1 < tokens.Count && tokens[k].Is(".") && tokens[k + 1].IsName; k += 2)
                     name += "." + tokens[k + 1].Text;
             }
-            string text = file.GetText();
             SciNamespace unit = new SciNamespace
             {
                 Project = project,
                 ContainingFile = file,
                 Name = name,
                 QualifiedName = name,
-                Positions = new SciPositions
-                {
-                    StartOffset = 0,
-                    EndOffset = text.Length,
-                    StartLine = 1,
-                    EndLine = LineOf(text, text.Length > 0 ? text.Length - 1 : 0)
-                }
+                Positions = new SciPositions { StartOffset = 0, EndOffset = file.GetText().Length, StartLine = 1 }
             };
             for (int i = 0; i < tokens.Count; i++)
             {
@@ -76,37 +69,25 @@ namespace Borland.SCI.Impl
                     Name = nameToken.Text,
                     QualifiedName = unit.QualifiedName + "." + nameToken.Text
                 };
+                Place(sciClass, nameToken);
                 i = hasBody ? ScanBody(tokens, body, sciClass) : body;
-                Place(sciClass, nameToken, tokens[Math.Min(i, tokens.Count - 1)]);
                 unit.classes.Add(sciClass);
             }
             return unit;
         }
 
-        /// <summary>The name of the type that the class word at i declares (TName = [packed] class,
-        /// also TName&lt;T&gt; = class), or null.</summary>
+        /// <summary>The name of the type that the class word at i declares (TName = class), or
+        /// null.</summary>
         private static Token ClassName(List<Token> tokens, int i)
         {
-            if (!tokens[i].Is("class"))
+            if (!tokens[i].Is("class") || i < 2 || !tokens[i - 1].Is("="))
                 return null;
-            int k = i - 1;
-            if (k >= 0 && tokens[k].Is("packed"))
-                k--;
-            if (k < 1 || !tokens[k].Is("="))
-                return null;
-            k--;
-            if (tokens[k].Is(">"))
-            {
-                while (k >= 0 && !tokens[k].Is("<"))
-                    k--;
-                k--;
-            }
-            return k >= 0 && tokens[k].IsName ? tokens[k] : null;
+            return tokens[i - 2].IsName ? tokens[i - 2] : null;
         }
 
-        /// <summary>Skips `(TBase, IIntf)`, sealed, abstract and `helper for T` after the class word;
-        /// gives the first token of the body, or of the `;` that ends a class without one, or -1
-        /// for a metaclass (class of) or a forward declaration (class;).</summary>
+        /// <summary>Skips `(TBase, IIntf)`, sealed and abstract after the class word; gives the first
+        /// token of the body, or of the `;` that ends a class without one, or -1 for a metaclass
+        /// (class of) or a forward declaration (class;).</summary>
         private static int SkipClassHeader(List<Token> tokens, int j, out bool hasBody)
         {
             hasBody = false;
@@ -120,13 +101,6 @@ namespace Borland.SCI.Impl
             }
             while (j < tokens.Count && (tokens[j].Is("sealed") || tokens[j].Is("abstract")))
                 j++;
-            if (j + 1 < tokens.Count && tokens[j].Is("helper") && tokens[j + 1].Is("for"))
-            {
-                j += 2;
-                while (j + 1 < tokens.Count && tokens[j].IsName && tokens[j + 1].Is("."))
-                    j += 2;
-                j++;
-            }
             if (j >= tokens.Count)
                 return tokens.Count - 1;
             hasBody = !tokens[j].Is(";");
@@ -172,7 +146,7 @@ namespace Borland.SCI.Impl
                         Name = name.Text,
                         QualifiedName = sciClass.QualifiedName + "." + name.Text
                     };
-                    Place(member, name, tokens[Math.Min(end, tokens.Count - 1)]);
+                    Place(member, name);
                     sciClass.members.Add(member);
                     m = end;
                 }
@@ -181,8 +155,8 @@ namespace Borland.SCI.Impl
         }
 
         /// <summary>Whether the method word at m begins a declaration of the class (not a procedural
-        /// type of a field): first in the body, or after `;`, an attribute or a visibility word,
-        /// optionally with `class` before it.</summary>
+        /// type of a field): first in the body, or after `;` or a visibility word, optionally with
+        /// `class` before it.</summary>
         private static bool IsMethodStart(List<Token> tokens, int m, int body)
         {
             if (Array.FindIndex(methodWords, w => tokens[m].Is(w)) < 0)
@@ -190,21 +164,19 @@ namespace Borland.SCI.Impl
             int q = m - 1;
             if (q >= body && tokens[q].Is("class"))
                 q--;
-            return q < body || tokens[q].Is(";") || tokens[q].Is("]")
+            return q < body || tokens[q].Is(";")
                 || Array.FindIndex(visibilityWords, w => tokens[q].Is(w)) >= 0;
         }
 
-        /// <summary>Sets the element's file and positions: the span of its name, on to the line of
-        /// last when that is in the same file.</summary>
-        private static void Place(SciElement element, Token name, Token last)
+        /// <summary>Sets the element's file and positions: the span of its name.</summary>
+        private static void Place(SciElement element, Token name)
         {
             element.ContainingFile = name.Line.File;
             element.Positions = new SciPositions
             {
                 StartOffset = name.Offset,
                 EndOffset = name.Offset + name.Text.Length,
-                StartLine = name.Line.Line,
-                EndLine = last.Line.File == name.Line.File && last.Line.Line >= name.Line.Line ? last.Line.Line : name.Line.Line
+                StartLine = name.Line.Line
             };
         }
 
@@ -223,10 +195,8 @@ namespace Borland.SCI.Impl
                         k++;
                         continue;
                     }
-                    if (s[k] == '&' && k + 1 < s.Length && (char.IsLetter(s[k + 1]) || s[k + 1] == '_'))
-                        k++;
                     int start = k;
-                    if (char.IsLetterOrDigit(s[k]) || s[k] == '_' || s[k] == '$' || s[k] == '#')
+                    if (char.IsLetterOrDigit(s[k]) || s[k] == '_')
                     {
                         k++;
                         while (k < s.Length && (char.IsLetterOrDigit(s[k]) || s[k] == '_'))
@@ -238,18 +208,6 @@ namespace Borland.SCI.Impl
                 }
             }
             return tokens;
-        }
-
-        /// <summary>The 1-based line holding the character at offset.</summary>
-        private static int LineOf(string text, int offset)
-        {
-            int line = 1;
-            for (int k = 0; k < offset && k < text.Length; k++)
-            {
-                if (text[k] == '\n' || (text[k] == '\r' && (k + 1 >= text.Length || text[k + 1] != '\n')))
-                    line++;
-            }
-            return line;
         }
     }
 }
