@@ -88,6 +88,7 @@ namespace Branetec.Modeling.AuditsCLI
         private void process(List<IAuditMessage> items)
         {
             this.basePath = string.Empty;
+            bool first = true;
             items.ForEach(delegate(IAuditMessage iam)
             {
                 try
@@ -95,17 +96,18 @@ namespace Branetec.Modeling.AuditsCLI
                     if (iam.Position.FilePath != String.Empty)
                     {
                         string filepath = Path.GetDirectoryName(iam.Position.FilePath);
-                        if (basePath.Length == 0)
+                        if (first)
                         {
                             basePath = filepath;
+                            first = false;
                         }
-                        // Walks up one folder at a time until it prefixes the file's folder; this
-                        // is a plain string prefix test, and at a drive root Parent is null, which
-                        // throws and the catch leaves basePath as it stood.
-                        while (basePath.Length > 0 && !filepath.StartsWith(basePath))
+                        // Walks up one folder at a time until it is a whole-folder prefix of the
+                        // file's folder; past a drive root there is no common parent, so basePath
+                        // becomes empty and stays so.
+                        while (basePath.Length > 0 && !(filepath + Path.DirectorySeparatorChar).StartsWith(basePath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
                         {
                             DirectoryInfo di = new DirectoryInfo(basePath);
-                            basePath = di.Parent.FullName;
+                            basePath = di.Parent == null ? String.Empty : di.Parent.FullName;
                         }
                     }
                 }

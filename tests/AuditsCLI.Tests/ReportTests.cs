@@ -47,6 +47,14 @@ namespace AuditsCLI.Tests
                 Assert.Equal("1", tn.Attribute("severity").Value);
                 Assert.All(audits, a => Assert.Equal("audit", a.Attribute("inspector").Value));
             }
+            // One folder's name starts with the other's: the common folder is their parent.
+            using (var p = new DelphiProject("", "foobar/A.pas", Sources.A, "foo/B.pas", Sources.B, "foo/Extra.inc", Sources.Extra))
+            {
+                Assert.Equal(0, Cli.Exec("--audits", p.Dproj).ExitCode);
+                XElement root = XDocument.Load(p.File("P.audits.xml")).Root;
+                Assert.Equal(p.Dir + "/", root.Element("project").Attribute("path").Value);
+                Assert.Equal(new[] { "foo/B.pas", "foobar/A.pas" }, root.Elements("audit").Select(a => a.Attribute("url").Value));
+            }
         }
 
         [Fact]
