@@ -215,9 +215,9 @@ namespace Branetec.Modeling.AuditsCLI
             public override int handle(string arg, string arg2)
             {
                 int retval = base.handle(arg, arg2);
-                // An empty attached value falls back to the next argument when it does not start
-                // with '-', consuming two arguments.
-                if (Result == string.Empty && arg2 != null && !arg2.StartsWith("-"))
+                // An empty attached value of a matched option falls back to the next argument when
+                // it does not start with '-', consuming two arguments.
+                if (retval > 0 && Result == string.Empty && arg2 != null && !arg2.StartsWith("-"))
                 {
                     Result = arg2;
                     retval++;

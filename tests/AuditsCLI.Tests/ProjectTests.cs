@@ -80,6 +80,10 @@ namespace AuditsCLI.Tests
             {
                 Run r = Cli.Exec("--audits", "-v", p.Dproj);
                 Assert.Contains("Unit search path: " + Path.GetDirectoryName(Cli.Root + "/") + "/lib\\Win32\\debug;", r.Out);
+
+                // A string option with no value leaves the dash argument after it to its own option.
+                Run empty = Cli.Exec("--audits", "-D", "-v", p.Dproj);
+                Assert.Contains("Defines: \n", empty.Out);
             }
         }
 
