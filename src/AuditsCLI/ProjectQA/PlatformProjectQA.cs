@@ -37,12 +37,14 @@ namespace Branetec.Modeling.AuditsCLI.ProjectQA
         {
             get
             {
-                if (!textRef.IsAlive)
+                string text = (string)textRef.Target;
+                if (text == null)
                 {
-                    textRef.Target = File.ReadAllText(fullPath, System.Text.Encoding.Default);
+                    text = File.ReadAllText(fullPath, System.Text.Encoding.Default);
+                    textRef.Target = text;
                 }
 
-                return (string)textRef.Target;
+                return text;
             }
             set
             {
@@ -170,11 +172,11 @@ namespace Branetec.Modeling.AuditsCLI.ProjectQA
         }
 
         /// <summary>
-        /// Returns the full project file path, not the folder stored in the constructor.
+        /// The folder that holds the project file.
         /// </summary>
         public string Folder
         {
-            get { return fullPath; }
+            get { return folder; }
         }
 
         /// <summary>
