@@ -121,12 +121,11 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
         }
 
         /// <summary>
-        /// Recurses before sorting, but returns early when a node has one child or fewer, so the
-        /// children of a single child stay unsorted.
+        /// Recurses before sorting, so the whole tree below this node is sorted.
         /// </summary>
         public void sort()
         {
-            if (Count <= 1)
+            if (Count == 0)
             {
                 return;
             }

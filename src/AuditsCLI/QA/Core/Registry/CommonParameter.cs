@@ -222,15 +222,15 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
                     if (AuditParameterType.List.Equals(this.Type))
                     {
                         IListParameter p = m_objTag as IListParameter;
-                        // Rebuilds the list from the children and re-tags each child with a new
-                        // string parameter; child values, not the value given here, are what end
-                        // up in the list.
+                        // Rebuilds the list from the children, each with its own parameter or, when
+                        // it has none, a new string parameter; child values, not the value given
+                        // here, are what end up in the list.
                         p.clear();
                         for (int i = 0; i < m_arrChildren.Count; i++)
                         {
                             CommonParameter par = m_arrChildren[i] as CommonParameter;
-                            // Uses the child's Name as both id and name.
-                            IStringParameter sp = ParameterFactory.createStringParameter(par.Name, par.Name);
+                            // A new parameter uses the child's Name as both id and name.
+                            IParameter sp = par.m_objTag != null ? par.m_objTag : ParameterFactory.createStringParameter(par.Name, par.Name);
                             sp.setValue(par.Value);
                             par.m_objTag = sp;
                             p.addParameter(sp);

@@ -57,10 +57,13 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
         public static String trimLastSlash(String s)
         {
             s = s.Trim().Replace("/", @"\");
+            // A network path (\\server\share) keeps its leading double backslash.
+            bool unc = s.StartsWith(@"\\");
             s = s.Replace(@"\\", @"\");
             if (s.EndsWith(@"\")) s = s.Substring(0, s.Length - 1);
             // An absolute path keeps its root where the separator is a slash.
             if (s.StartsWith(@"\") && Path.DirectorySeparatorChar == '\\') s = s.Substring(1, s.Length - 1);
+            if (unc) s = @"\\" + s.TrimStart('\\');
             return s;
         }
 
