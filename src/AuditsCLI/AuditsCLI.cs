@@ -63,6 +63,7 @@ namespace Branetec.Modeling.AuditsCLI
 			{
 				// A missing file is reported by its file name; any other failure by its message,
 				// with the stack trace added only when the environment variable is set.
+				Environment.ExitCode = 1;
 				string dllname = "unknown resource";
 				if (x is FileNotFoundException)
 				{

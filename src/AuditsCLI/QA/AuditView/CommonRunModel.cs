@@ -292,6 +292,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.AuditView
             {
                 if (Tracer.Debug && Tracer.MIN_LEVEL >= Tracer.ERROR)
                     Tracer.Trace(Tracer.ERROR, "Not catched exception:", e);
+                throw;
             }
             finally
             {
