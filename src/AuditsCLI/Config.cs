@@ -123,8 +123,8 @@ namespace Branetec.Modeling.AuditsCLI
                     else
                     {
                         // Unanchored match: "x=1;y" still matches and yields name "x", value "1";
-                        // values can only be letters and digits.
-                        Match match = Regex.Match(element, "(?<name>[a-zA-Z]+)=(?<value>[a-zA-Z0-9]+)");
+                        // names are letters and dashes, values only letters and digits.
+                        Match match = Regex.Match(element, "(?<name>[a-zA-Z-]+)=(?<value>[a-zA-Z0-9]+)");
                         try
                         {
                             if (match.Success)
@@ -170,9 +170,9 @@ namespace Branetec.Modeling.AuditsCLI
                             IParameter[] parameters = descriptor.ParameterRegistry.getParameters(true);
                             foreach (IParameter p in parameters)
                             {
-                                if (m.Options.ContainsKey(p.Id))
+                                if (m.Options.ContainsKey(p.Id.Replace(' ', '-')))
                                 {
-                                    p.setValue(m.Options[p.Id]);
+                                    p.setValue(m.Options[p.Id.Replace(' ', '-')]);
                                 }
                             }
                         }
