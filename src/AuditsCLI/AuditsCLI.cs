@@ -105,22 +105,22 @@ namespace Branetec.Modeling.AuditsCLI
 			// Each entry is name:kind, where s takes a value, b is a flag and i is an integer;
 			// one-letter names are matched as -X, longer ones as --name.
 			string templates = "A:s;D:s;I:s;U:s;o:s;v:b;q:b;";
-			templates += String.Format("{0}:b;{1}:b;", "html", "xml");
-			templates += String.Format("{0}:b;{1}:b;", "audits", 
-				"metrics");
-			templates += String.Format("{0}:b;{1}:b;", "help", 
-				"h");
-			templates += String.Format("{0}:s;", "config");
-			templates += String.Format("{0}:s;{1}:s;", "id", 
-				"id-help");
-			templates += String.Format("{0}:s;", "build-config");
+			templates += String.Format("{0}:b;{1}:b;", OptionNames.HTML, OptionNames.XML);
+			templates += String.Format("{0}:b;{1}:b;", OptionNames.AUDITS, 
+				OptionNames.METRICS);
+			templates += String.Format("{0}:b;{1}:b;", OptionNames.HELP, 
+				OptionNames.HELP_S);
+			templates += String.Format("{0}:s;", OptionNames.CONFIG);
+			templates += String.Format("{0}:s;{1}:s;", OptionNames.ID, 
+				OptionNames.ID_HELP);
+			templates += String.Format("{0}:s;", OptionNames.BUILD_CONFIG);
 
 			CliOptions cliOptions = new CliOptions(argv, templates);
 			cliOptions.parse();
 
 			// Help exits before any unknown-argument reporting or further validation.
-			if (cliOptions["help"].Length > 0 || 
-				cliOptions["h"].Length > 0)
+			if (cliOptions[OptionNames.HELP].Length > 0 || 
+				cliOptions[OptionNames.HELP_S].Length > 0)
 			{
 				string helpMessage = QAResources.GetString("qa.full_help", commandName);
 				Console.WriteLine(helpMessage.Replace("\\t", "\t"));
@@ -141,20 +141,20 @@ namespace Branetec.Modeling.AuditsCLI
                 output = new DummyWriter();
             }
              
-            if (cliOptions["audits"].Length > 0)
+            if (cliOptions[OptionNames.AUDITS].Length > 0)
             {
                 runMode = RunMode.Audits;
             }
-            else if (cliOptions["metrics"].Length > 0)
+            else if (cliOptions[OptionNames.METRICS].Length > 0)
             {
                 runMode = RunMode.Metrics;
             }
 
             // Listing analyzers depends on runMode, so it must come after --audits or --metrics is
             // read; without either, runMode is still Undefined here.
-            if (cliOptions["id-help"].Length > 0)
+            if (cliOptions[OptionNames.ID_HELP].Length > 0)
             {
-                new Help(runMode).listAnalyzers(Console.Out, cliOptions.getValue("id-help"), "id");
+                new Help(runMode).listAnalyzers(Console.Out, cliOptions.getValue(OptionNames.ID_HELP), OptionNames.ID);
                 Environment.Exit(0);
             }
 
@@ -177,7 +177,7 @@ namespace Branetec.Modeling.AuditsCLI
 				Console.Error.WriteLine(QAResources.GetString("qa.cli_syntax_error"));
 				Environment.Exit(1);
 			}
-            if (cliOptions["html"].Length > 0)
+            if (cliOptions[OptionNames.HTML].Length > 0)
 				saveFormat = SaveFormat.HTML;
 			else
 				saveFormat = SaveFormat.XML;
@@ -200,7 +200,7 @@ namespace Branetec.Modeling.AuditsCLI
             string ConfigTag;
             // On failure ConfigTag, when set, names a resource message explaining the build
             // configuration problem.
-            if (QAProjectHost.LoadProject(projectPath, cliOptions.getValue("build-config"), out ConfigTag) == null)
+            if (QAProjectHost.LoadProject(projectPath, cliOptions.getValue(OptionNames.BUILD_CONFIG), out ConfigTag) == null)
             {
                 if (ConfigTag != null)
                 {
@@ -232,7 +232,7 @@ namespace Branetec.Modeling.AuditsCLI
             }
 
             // All --id values are merged into one comma-separated list.
-            Config config = new Config(cliOptions.getValue("config"), string.Join(",",cliOptions.getValues("id")));
+            Config config = new Config(cliOptions.getValue(OptionNames.CONFIG), string.Join(",",cliOptions.getValues(OptionNames.ID)));
 
 			// Globals are built from the first loaded project only and must be installed before
 			// the model parses any source.

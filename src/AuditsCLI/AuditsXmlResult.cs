@@ -133,7 +133,7 @@ namespace Branetec.Modeling.AuditsCLI
                 return null;
             }
 
-            XDocNode node = xmlParent.AddNode("audit");
+            XDocNode node = xmlParent.AddNode(AuditListItemFormat.NODE_NAME);
 
             // ID attribute
             String analyzerId = null;
@@ -142,8 +142,8 @@ namespace Branetec.Modeling.AuditsCLI
                 if (AuditMessage.Analyzer != null)
                 {
                     analyzerId = AuditMessage.Analyzer.Id;
-                    node.SetAttribute("audit-id", analyzerId);
-                    node.SetAttribute("inspector", Opener.getInspectorPath(AuditMessage.Analyzer));
+                    node.SetAttribute(AuditListItemFormat.AUDIT_ID, analyzerId);
+                    node.SetAttribute(AuditListItemFormat.INSPECTOR, Opener.getInspectorPath(AuditMessage.Analyzer));
                 }
             }
             catch { }
@@ -151,14 +151,14 @@ namespace Branetec.Modeling.AuditsCLI
             // Message attribute
             try
             {
-                node.SetAttribute("message", AuditMessage.getMessage());
+                node.SetAttribute(AuditListItemFormat.MESSAGE, AuditMessage.getMessage());
             }
             catch { }
 
             // Severity
             try
             {
-                node.SetAttribute("severity", String.Empty + AuditMessage.Severity);
+                node.SetAttribute(AuditListItemFormat.SEVERITY, String.Empty + AuditMessage.Severity);
             }
             catch { }
 
@@ -167,7 +167,7 @@ namespace Branetec.Modeling.AuditsCLI
             {
                 if(AuditMessage.Position != null)
                 {
-                    node.SetAttribute("resource", AuditMessage.Position.ScopeName);
+                    node.SetAttribute(AuditListItemFormat.RESOURCE, AuditMessage.Position.ScopeName);
                 }
             }
             catch { }
@@ -188,11 +188,11 @@ namespace Branetec.Modeling.AuditsCLI
                 // prefix is removed without checking that it matches.
                 if (basePath.Length > 0 && filePath.Length > basePath.Length)
                 {
-                    node.SetAttribute("url", filePath.Substring(basePath.Length));
+                    node.SetAttribute(AuditListItemFormat.URL, filePath.Substring(basePath.Length));
                 }
                 else
                 {
-                    node.SetAttribute("url", filePath);
+                    node.SetAttribute(AuditListItemFormat.URL, filePath);
                 }
             }
             catch { }
@@ -203,9 +203,9 @@ namespace Branetec.Modeling.AuditsCLI
                 // Position data is written only for a non-negative start line.
                 if (AuditMessage.Position != null && AuditMessage.Position.StartLine >= 0)
                 {
-                    node.SetAttribute("line", "" + AuditMessage.Position.StartLine);
-                    node.SetAttribute("start", "" + AuditMessage.Position.StartOffset);
-                    node.SetAttribute("end", "" + AuditMessage.Position.EndOffset);
+                    node.SetAttribute(AuditListItemFormat.LINE, "" + AuditMessage.Position.StartLine);
+                    node.SetAttribute(AuditListItemFormat.START_OFFSET, "" + AuditMessage.Position.StartOffset);
+                    node.SetAttribute(AuditListItemFormat.END_OFFSET, "" + AuditMessage.Position.EndOffset);
                 }
             }
             catch { }

@@ -58,7 +58,7 @@ namespace Branetec.Modeling.AuditsCLI
                         Boolean first = true;
                         foreach (IAnalyzerDescriptor analyzer in category.getDescriptors())
                         {
-                            IListParameter languageParameter = (IListParameter)analyzer.ParameterRegistry.getParameter("language", ParameterType.LIST);
+                            IListParameter languageParameter = (IListParameter)analyzer.ParameterRegistry.getParameter(AuditsRegistryFormat.LANGUAGE, ParameterType.LIST);
                             // Analyzers without a language parameter are listed; those with one
                             // are listed only if it includes delphi.
                             if (languageParameter == null || languageParameter.getBooleanValue("delphi", false))

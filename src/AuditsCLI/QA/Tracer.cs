@@ -49,7 +49,7 @@ namespace Branetec.Modeling.AuditsCLI.QA
         {
             get
             {
-                return 1;
+                return ERROR;
             }
         }
         

@@ -292,12 +292,12 @@ namespace Branetec.Modeling.AuditsCLI.QA.AuditView
 
             location = FolderGate.trimLastSlash(location);
             
-            if (location.EndsWith("audit"))
-                return "audit";
-            else if (location.EndsWith("detect"))
-                return "detect";
-            else if (location.EndsWith("metric"))
-                return "metric";
+            if (location.EndsWith(AuditsRegistryFormat.AUDIT))
+                return AuditsRegistryFormat.AUDIT;
+            else if (location.EndsWith(AuditsRegistryFormat.DETECT))
+                return AuditsRegistryFormat.DETECT;
+            else if (location.EndsWith(AuditsRegistryFormat.METRIC))
+                return AuditsRegistryFormat.METRIC;
 
             return null;
         }

@@ -266,7 +266,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
                 for (int i = 0; i < Parameters.Count; i++)
                 {
                     CommonParameter parms = Parameters[i];
-                    if ("language".Equals(parms.Name))
+                    if (AuditsRegistryFormat.LANGUAGE.Equals(parms.Name))
                     {
                         for (int j = 0; j < parms.Count; j++)
                         {
@@ -321,7 +321,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
                     for (int i = 0; i < parms.Count; i++)
                     {
                         CommonParameter param = parms[i];
-                        if ("enabled".Equals(param.Name))
+                        if (AuditsRegistryFormat.ENABLED.Equals(param.Name))
                         {
                             return param.Value.Equals("true");
                         }
@@ -343,7 +343,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
                     for (int i = 0; i < Parameters.Count; i++)
                     {
                         CommonParameter param = Parameters[i];
-                        if ("enabled".Equals(param.Name))
+                        if (AuditsRegistryFormat.ENABLED.Equals(param.Name))
                         {
                             if (value)
                             {

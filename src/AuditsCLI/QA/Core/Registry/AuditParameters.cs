@@ -32,7 +32,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry {
 
       if (DisplayName == null || DisplayName.Length == 0)
       {
-        if ("severity".Equals(Name))
+        if (AuditsRegistryFormat.SEVERITY.Equals(Name))
         {
                 DisplayName = QAResources.GetString("audit.severity.parameter");
         }

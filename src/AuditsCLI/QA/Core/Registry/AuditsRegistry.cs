@@ -72,14 +72,14 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
       // loaded. Each path lines up with its resource name.
       if (m_bAudit)
       {
-        audit = Root + '\\' + "audit" + '\\' + "sapient.xml";
-        detect = Root + '\\' + "detect" + '\\' + "sapient.xml";
-        metric = Root + '\\' + "metric" + '\\' + "sapient.xml";
+        audit = Root + '\\' + AuditsRegistryFormat.AUDIT + '\\' + AuditsRegistryFormat.FILENAME;
+        detect = Root + '\\' + AuditsRegistryFormat.DETECT + '\\' + AuditsRegistryFormat.FILENAME;
+        metric = Root + '\\' + AuditsRegistryFormat.METRIC + '\\' + AuditsRegistryFormat.FILENAME;
         analyzer.init(new String[] { audit, detect, metric }, new String[] { Sapient.ResourceConstants.AUDIT_NAMES, Sapient.ResourceConstants.DETECT_NAMES, Sapient.ResourceConstants.METRIC_NAMES }, (PluginLoader[])null);
       }
       else
       {
-        metric = Root + '\\' + "metric" + '\\' + "sapient.xml";
+        metric = Root + '\\' + AuditsRegistryFormat.METRIC + '\\' + AuditsRegistryFormat.FILENAME;
         analyzer.init(new String[] { metric }, new String[] { Sapient.ResourceConstants.METRIC_NAMES }, (PluginLoader[])null);
       }
     }
