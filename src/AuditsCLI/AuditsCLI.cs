@@ -378,7 +378,7 @@ namespace Branetec.Modeling.AuditsCLI
             finally
             {
                 if (log != null)
-                    ((IDisposable)log).Dispose();
+                    log.Dispose();
             }
 
             return true;

@@ -45,25 +45,25 @@ namespace Branetec.Modeling.AuditsCLI
         /// Concatenates both lists, drops empty entries and quotes any containing a space, joined
         /// with ';'; for example ["a","b c"] and [] give a;"b c".
         /// </summary>
-        private string joinQuoted(string[] ss, string[] zz) 
+        private string joinQuoted(string[] first, string[] second) 
         {
-            List<string> ll = new List<string>(ss.Length + zz.Length);
-            ll.AddRange(ss);
-            ll.AddRange(zz);
+            List<string> all = new List<string>(first.Length + second.Length);
+            all.AddRange(first);
+            all.AddRange(second);
             int i = 0;
-            while (i < ll.Count)
+            while (i < all.Count)
             {
-                if (ll[i].Length == 0)
+                if (all[i].Length == 0)
                 {
-                    ll.RemoveAt(i);
+                    all.RemoveAt(i);
                 }
                 else
                 {
-                    ll[i] = ((ll[i].IndexOf(' ') == -1)) ? ll[i] : ("\"" + ll[i] + "\"");
+                    all[i] = (all[i].IndexOf(' ') == -1) ? all[i] : ("\"" + all[i] + "\"");
                     i++;
                 }
             }
-            return String.Join(";", ll.ToArray());
+            return String.Join(";", all.ToArray());
         }
 
         protected override void SetKibitzedSinceCompiled(string filename)

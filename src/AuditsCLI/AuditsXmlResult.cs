@@ -74,8 +74,7 @@ namespace Branetec.Modeling.AuditsCLI
 
             node = Root.AddNode("project");
             node.SetAttribute("path", basePath);
-            string lang = this.language;
-            node.SetAttribute("language", lang);
+            node.SetAttribute("language", language);
             for (int i = 0; i < items.Count; i++)
             {
                 AddNode(Root, items[i], basePath, language);

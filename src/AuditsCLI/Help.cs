@@ -21,11 +21,11 @@ namespace Branetec.Modeling.AuditsCLI
             this.runMode = runMode;
         }
 
-        public void listAnalyzers(TextWriter output, String p, String optionName)
+        public void listAnalyzers(TextWriter output, String pattern, String optionName)
         {
             // A non-empty pattern switches to extended output; an empty pattern matches every id
             // and name, so everything is listed briefly.
-            Boolean extendedInfo = p.Length > 0;
+            Boolean extendedInfo = pattern.Length > 0;
             
             AuditsRegistry ar = new AuditsRegistry(true);
             IStaticAnalyzer sa = ar.LoadSapient();
@@ -66,7 +66,7 @@ namespace Branetec.Modeling.AuditsCLI
                                 // The pattern is treated as a regular expression against both id
                                 // and name; a malformed pattern throws and ends up in the catch
                                 // below.
-                                if (Regex.IsMatch(analyzer.Id, p) || Regex.IsMatch(analyzer.Name, p))
+                                if (Regex.IsMatch(analyzer.Id, pattern) || Regex.IsMatch(analyzer.Name, pattern))
                                 {
                                     // The category heading is printed only when at least one
                                     // analyzer in it matches, so empty categories don't appear.

@@ -41,10 +41,8 @@ namespace Branetec.Modeling.AuditsCLI
             node = Root.AddNode("docs");
             node.SetAttribute("path", "file://" + FolderGate.GetInstance().GetQAApplicationHome());
             node = Root.AddNode("project");
-            string basePath = string.Empty;
-            node.SetAttribute("path", basePath);
-            string lang = this.language;
-            node.SetAttribute("language", lang);
+            node.SetAttribute("path", string.Empty);
+            node.SetAttribute("language", language);
 
             node = Root.AddNode("header");
             node.SetAttribute("title", QAResources.GetString("metric.save.list.title", projectName));
@@ -59,7 +57,7 @@ namespace Branetec.Modeling.AuditsCLI
                 XDocNode n = node.AddNode("column");
                 n.SetAttribute("metric-id", id);
                 n.SetAttribute("name", metric.getDescriptor().Name);
-                string locale = Opener.getLocale(metric.getDescriptor(), lang, "html");
+                string locale = Opener.getLocale(metric.getDescriptor(), language, "html");
                 n.SetAttribute("locale", locale);
             });
 
@@ -70,8 +68,7 @@ namespace Branetec.Modeling.AuditsCLI
                 line.SetAttribute("fullName", m.NoParamsFQN);
                 if (m.Subject.hasSources())
                 {
-                    Object obj = m.Subject.getUnderlyingObject();
-                    SciObject so = obj as SciObject;
+                    SciObject so = m.Subject.getUnderlyingObject() as SciObject;
                     if (so != null && so.ContainingFile != null)
                     {
                         string path = so.ContainingFile.QualifiedName;
@@ -115,10 +112,9 @@ namespace Branetec.Modeling.AuditsCLI
                 {
                     iMetrics.Add(metricId, m.Result.Metric);
                 }
-                Object obj1 = m.Result.Survey.Subject.getUnderlyingObject();
                 // A hard cast: a non-null underlying object that is not a SciElement throws and
                 // aborts filling; null objects are skipped.
-                SciElement element = (SciElement)obj1;
+                SciElement element = (SciElement)m.Result.Survey.Subject.getUnderlyingObject();
                 if (element != null)
                 {
                     String subjectName = m.Result.Survey.Subject.QualifiedName;
@@ -202,9 +198,9 @@ namespace Branetec.Modeling.AuditsCLI
             }
         }
 
-        public void AppendResults(IMetricResult[] moarResults)
+        public void AppendResults(IMetricResult[] results)
         {
-            metricResults.AddRange(moarResults);
+            metricResults.AddRange(results);
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace Branetec.Modeling.AuditsCLI.ProjectQA
                 List<PlatformFileQA> all = new List<PlatformFileQA>();
                 Projects.ForEach(delegate(PlatformProjectQA proj) { all.AddRange(proj.FilesAsList); });
                 includeFiles.ForEach(delegate(PlatformFile pf) { all.Add((PlatformFileQA)pf); });
-                return all.ConvertAll<PlatformFile>(delegate(PlatformFileQA inf) { return (PlatformFile) inf; });
+                return all.ConvertAll<PlatformFile>(delegate(PlatformFileQA inf) { return inf; });
             }
         }
 

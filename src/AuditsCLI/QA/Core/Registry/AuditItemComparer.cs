@@ -16,9 +16,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
       
             if ((a != null) && (b != null))
             {
-                String ia = a.Name;
-                String ib = b.Name;
-                return ia.CompareTo(ib);
+                return a.Name.CompareTo(b.Name);
             }
 
             return 0;

@@ -111,7 +111,7 @@ namespace Branetec.Modeling.AuditsCLI.QA.Core.Registry
             }
             else if (reference is Borland.SCI.SciElement)
             {
-                return getProjectRootFolder(((SciObject)(SciElement)reference).Project) + "\\QA";
+                return getProjectRootFolder(((SciElement)reference).Project) + "\\QA";
             }
 
             return p;
